@@ -1,0 +1,18 @@
+// The start: does Android's part for MainActivity on the stand-in device, and no more. The
+// stand-ins print what the device shows; this prints what the screen holds.
+using System;
+using Android;
+using Android.Gms.Ads;
+using Android.Webkit;
+using WormsZone;
+
+var activity = new MainActivity();
+activity.PerformCreate(null);
+activity.PerformResume();
+Device.Run();
+var page = activity.FindViewById<WebView>(Resource.Id.wvMain);
+Console.WriteLine($"{activity.Title}: page {page.Url} {page.Visibility}, spinner {MainActivity.spinner.Visibility}");
+page.Scripts.ForEach(script => Console.WriteLine("Script run: " + script));
+Console.WriteLine($"Banner loaded: {activity.FindViewById<AdView>(Resource.Id.av).IsLoaded}, fab {MainActivity.fab.Visibility}");
+activity.PerformPause();
+activity.PerformDestroy();

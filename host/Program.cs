@@ -14,5 +14,7 @@ var page = activity.FindViewById<WebView>(Resource.Id.wvMain);
 Console.WriteLine($"{activity.Title}: page {page.Url} {page.Visibility}, spinner {MainActivity.spinner.Visibility}");
 page.Scripts.ForEach(script => Console.WriteLine("Script run: " + script));
 Console.WriteLine($"Banner loaded: {activity.FindViewById<AdView>(Resource.Id.av).IsLoaded}, fab {MainActivity.fab.Visibility}");
+foreach (var url in args)
+    Console.WriteLine($"{url}: {(page.RequestResource(url) == null ? "let through" : "answered with an empty body")}");
 activity.PerformPause();
 activity.PerformDestroy();

@@ -288,6 +288,7 @@ namespace WormsZone
             webSettings.AllowContentAccess = true;
             
             String url = "https://worms.zone/game/noso/";
+            AdBlocker.init(this);
             wb.SetWebViewClient(new client(url, mInterstitialAd, this, true));
             wb.LoadUrl(url);
             timer = new Timer();

@@ -16,5 +16,7 @@ page.Scripts.ForEach(script => Console.WriteLine("Script run: " + script));
 Console.WriteLine($"Banner loaded: {activity.FindViewById<AdView>(Resource.Id.av).IsLoaded}, fab {MainActivity.fab.Visibility}");
 foreach (var url in args)
     Console.WriteLine($"{url}: {(page.RequestResource(url) == null ? "let through" : "answered with an empty body")}");
+page.CallScript("Android", "clickPlay");
+Device.Run(60 * 1000);
 activity.PerformPause();
 activity.PerformDestroy();

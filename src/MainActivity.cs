@@ -290,6 +290,7 @@ namespace WormsZone
             String url = "https://worms.zone/game/noso/";
             AdBlocker.init(this);
             wb.SetWebViewClient(new client(url, mInterstitialAd, this, true));
+            wb.AddJavascriptInterface(new WebViewJavaScriptInterface(this), "Android");
             wb.LoadUrl(url);
             timer = new Timer();
            

@@ -1,8 +1,12 @@
+using System;
 using System.Linq;
 using Android;
+using Android.App;
+using Android.OS;
 using Android.Gms.Ads;
 using Android.Views;
 using Android.Webkit;
+using Android.Widget;
 using WormsZone;
 using Xamarin.Essentials;
 using Xunit;
@@ -14,10 +18,10 @@ namespace Tests
     public class MainActivityTests
     {
         /// <summary>Creates and resumes the activity on a fresh device, as the start does.</summary>
-        internal static MainActivity Start()
+        internal static MainActivity Start(NetworkAccess network = NetworkAccess.Internet)
         {
             Device.Reset();
-            Connectivity.NetworkAccess = NetworkAccess.Internet;
+            Connectivity.NetworkAccess = network;
             var activity = new MainActivity();
             activity.PerformCreate(null);
             activity.PerformResume();
@@ -50,6 +54,49 @@ namespace Tests
             activity.PerformDestroy();
             Assert.True(activity.FindViewById<AdView>(Resource.Id.av).IsDestroyed);
             Assert.True(InterstitialAd.Shown.Last().IsDisposed);
+        }
+
+        [Fact]
+        public void ResumingWithoutInternetSaysSoAndFinishes()
+        {
+            var online = Start();
+            Assert.False(online.IsFinishing);
+            Assert.Empty(Device.Lines);
+            Assert.True(online.FindViewById<AdView>(Resource.Id.av).IsResumed);
+            var offline = Start(NetworkAccess.None);
+            Assert.Equal(new[] { "Toast: Make sure to connect to the Internet", "Finished: MainActivity" }, Device.Lines);
+            Assert.True(offline.IsFinishing);
+            Assert.True(offline.FindViewById<AdView>(Resource.Id.av).IsResumed);
+        }
+
+        [Fact]
+        public void FailingQueuedWorkIsLoggedAsACrashReport()
+        {
+            Start();
+            new Handler().PostDelayed(() => throw new InvalidOperationException("boom"), 0);
+            Assert.Throws<InvalidOperationException>(() => Device.Run());
+            Assert.Contains(Device.Lines, line => line.StartsWith("E/Crash Report: Time: ")
+                && line.Contains("\nAndroidEnvironmentUnhandledExceptionRaiser\nSystem.InvalidOperationException: boom"));
+        }
+
+        [Fact]
+        public void TheFabListsTheOtherAppsAndATapOpensItsStorePage()
+        {
+            Start();
+            MainActivity.fab.PerformClick();
+            Assert.Equal("Dialog: Apps", Device.Lines.Single());
+            var list = Dialog.Shown.FindViewById<ListView>(Resource.Id.mylistview_listview);
+            var apps = (AppsFragment.AppAdapter)list.Adapter;
+            var pictures = new[] { "s1.png", "s4.png", "s5.png", "s6.png" };
+            Assert.Equal(pictures.Length, apps.Count);
+            for (int position = 0; position < apps.Count; position++)
+            {
+                var row = apps.GetView(position, null, list);
+                Assert.Equal(apps[position].Name, row.FindViewById<TextView>(Resource.Id.txtname).Text);
+                Assert.Equal(pictures[position], row.FindViewById<ImageView>(Resource.Id.iconapp).Picture);
+            }
+            list.PerformItemClick(null, 2, 2);
+            Assert.Equal($"Started activity: android.intent.action.VIEW {apps[2].UrlApp} NewTask", Device.Lines.Last());
         }
     }
 }

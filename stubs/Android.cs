@@ -17,9 +17,7 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using Android.Support.Design.Widget;
-using Android.Support.V7.App;
 using Android.Views;
-using Android.Widget;
 using Java.Interop;
 
 namespace Android
@@ -31,7 +29,7 @@ namespace Android
         static readonly List<Task> background = new List<Task>();
         static long seq;
         public static readonly List<string> Lines = new List<string>();
-        public static long Now { get; private set; }
+        static long now;
         internal static Thread MainThread;
 
         /// <summary>Prints what the device shows and keeps it for a test to read.</summary>
@@ -42,7 +40,7 @@ namespace Android
         }
         internal static void Post(long delay, Action work, object owner = null)
         {
-            lock (queue) queue.Add(new Entry(Now + delay, seq++, owner, work));
+            lock (queue) queue.Add(new Entry(now + delay, seq++, owner, work));
         }
         internal static void Remove(object owner)
         {
@@ -59,7 +57,7 @@ namespace Android
         /// </summary>
         public static void Run(long ms = 0)
         {
-            long end = Now + ms;
+            long end = now + ms;
             for (;;)
             {
                 Task[] started;
@@ -72,18 +70,18 @@ namespace Android
                     if (next == null) break;
                     queue.Remove(next);
                 }
-                Now = next.At;
+                now = next.At;
                 try { next.Work(); }
                 catch (Exception e) { AndroidEnvironment.Raise(e); }
             }
-            Now = end;
+            now = end;
         }
 
         public static void Reset()
         {
             lock (queue) queue.Clear();
             lock (Lines) Lines.Clear();
-            Now = 0;
+            now = 0;
         }
     }
 

@@ -88,9 +88,11 @@ namespace Android
     /// <summary>Resolves ids through the app's Resource class and reads the files beside the build.</summary>
     static class Resources
     {
-        internal static Assembly App;
+        static Type resource;
+        /// <summary>Finds the app's Resource class once, when its activity is made.</summary>
+        internal static void Use(Assembly app) => resource = app.GetTypes().Single(t => t.Name == "Resource" && !t.IsNested);
         static Exception NotFound(string what) => new KeyNotFoundException("Resources.NotFoundException: " + what);
-        static Type Kind(string kind) => App.GetTypes().Single(t => t.Name == "Resource" && !t.IsNested).GetNestedType(kind);
+        static Type Kind(string kind) => resource.GetNestedType(kind);
 
         public static string Name(string kind, int id) =>
             Kind(kind)?.GetFields().FirstOrDefault(f => (int)f.GetValue(null) == id)?.Name ?? throw NotFound($"{kind} 0x{id:x8}");
@@ -137,7 +139,7 @@ namespace Android.App
         public Activity()
         {
             Application.Context = this;
-            Resources.App = GetType().Assembly;
+            Resources.Use(GetType().Assembly);
             Device.MainThread = Thread.CurrentThread;
         }
         public string Title { get; private set; }

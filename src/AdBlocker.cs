@@ -62,7 +62,10 @@ namespace WormsZone
         public static bool isAd(string url)
         {
             HttpUrl httpUrl = HttpUrl.Parse(url);
-            return isAdHost(httpUrl != null ? httpUrl.Host() : "");
+            lock (AD_HOSTS)
+            {
+                return isAdHost(httpUrl != null ? httpUrl.Host() : "");
+            }
         }    
 
         /// <summary>
@@ -129,7 +132,7 @@ namespace WormsZone
                 {
                     while ((line = sr.ReadLine()) != null)
                     {
-                        AD_HOSTS.Add(line);
+                        lock (AD_HOSTS) AD_HOSTS.Add(line);
                     }
                 }
 

@@ -36,6 +36,7 @@ namespace WormsZone
     {
         Timer timer;
         AdView adView;
+        Handler handler;
         /// <summary>
         /// Shows the interstitial as soon as it has loaded, so the advert appears as soon as
         /// loading completes, with no separate trigger.
@@ -98,6 +99,7 @@ namespace WormsZone
                         return new Android.Webkit.WebResourceResponse("text/plain", "utf-8", new System.IO.MemoryStream(Encoding.ASCII.GetBytes("")));
                     }
                     bool ad;
+                    lock (mLoadedUrls)
                     if (!mLoadedUrls.ContainsKey(url))
                     {
                         ad = AdBlocker.isAd(url);
@@ -146,6 +148,7 @@ namespace WormsZone
                     }
                    
                         bool ad;
+                    lock (mLoadedUrls)
                         if (!mLoadedUrls.ContainsKey(url))
                         {
                             ad = AdBlocker.isAd(url);
@@ -242,6 +245,14 @@ namespace WormsZone
         }
         protected override void OnDestroy()
         {
+            // Removes the delayed interstitial callback if it has not run yet.
+            if (handler != null)
+            {
+                handler.RemoveCallbacksAndMessages(null);
+            }
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException;
+            System.Threading.Tasks.TaskScheduler.UnobservedTaskException -= TaskSchedulerOnUnobservedTaskException;
+            Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser -= AndroidEnvironment_UnhandledExceptionRaiser;
             if (adView != null)
             {
                 adView.Destroy();
@@ -298,7 +309,7 @@ namespace WormsZone
             var adRequest = new AdRequest.Builder().Build();
           
             adView.LoadAd(adRequest);
-            Handler handler = new Handler();
+            handler = new Handler();
             // Fires 1000*60 = 60000 ms, one minute, after creation. The interstitial is built,
             // loaded and shown by its listener.
             handler.PostDelayed(() =>

@@ -54,6 +54,11 @@ namespace Tests
             activity.PerformDestroy();
             Assert.True(activity.FindViewById<AdView>(Resource.Id.av).IsDestroyed);
             Assert.True(InterstitialAd.Shown.Last().IsDisposed);
+            var closedEarly = Start();
+            closedEarly.PerformPause();
+            closedEarly.PerformDestroy();
+            Device.Run(60 * 1000);
+            Assert.Empty(Device.Lines);
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace WormsZone
             }
         }
         Android.Gms.Ads.InterstitialAd mInterstitialAd;
-        private class client : WebViewClient
+        private class GameWebViewClient : WebViewClient
         {
             Android.Gms.Ads.InterstitialAd _interstitialAd;
             MainActivity _mainActivity;
@@ -71,7 +71,7 @@ namespace WormsZone
             /// </summary>
             private readonly IDictionary<string, bool> mLoadedUrls = new Dictionary<string, bool>();
             private readonly bool mAdBlockEnabled;
-            public client(String url , Android.Gms.Ads.InterstitialAd interstitialAd , MainActivity mainActivity , bool adBlockEnabled)
+            public GameWebViewClient(String url , Android.Gms.Ads.InterstitialAd interstitialAd , MainActivity mainActivity , bool adBlockEnabled)
             {
                 this.url = url;
                 this._interstitialAd=interstitialAd;
@@ -300,7 +300,7 @@ namespace WormsZone
             
             String url = "https://worms.zone/game/noso/";
             AdBlocker.init(this);
-            wb.SetWebViewClient(new client(url, mInterstitialAd, this, true));
+            wb.SetWebViewClient(new GameWebViewClient(url, mInterstitialAd, this, true));
             wb.AddJavascriptInterface(new WebViewJavaScriptInterface(this), "Android");
             wb.LoadUrl(url);
             timer = new Timer();

@@ -43,11 +43,11 @@ namespace WormsZone
         /// </summary>
         private class AdListener : Android.Gms.Ads.AdListener
         {
-            private MainActivity that;
+            private MainActivity activity;
             Android.Gms.Ads.InterstitialAd _interstitialAd;
-            public AdListener(MainActivity t, Android.Gms.Ads.InterstitialAd interstitialAd)
+            public AdListener(MainActivity activity, Android.Gms.Ads.InterstitialAd interstitialAd)
             {
-                that = t;
+                this.activity = activity;
                 _interstitialAd = interstitialAd;
             }
             public override void OnAdLoaded()

@@ -54,12 +54,12 @@ namespace WormsZone
         private class AdListener : Android.Gms.Ads.AdListener
         {   
             // Variables
-            private MainActivity that;
+            private MainActivity activity;
             private InterstitialAd _interstitialAd;
 
-            public AdListener(MainActivity t, InterstitialAd interstitialAd)
+            public AdListener(MainActivity activity, InterstitialAd interstitialAd)
             {
-                this.that = t;
+                this.activity = activity;
                 this._interstitialAd = interstitialAd;
             }
 

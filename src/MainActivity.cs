@@ -107,10 +107,10 @@ namespace WormsZone
                     }
                     else
                     {
-                        var status2 = mLoadedUrls.Where(h => h.Key == url);
-                        if (status2.Count()>0)
+                        var cachedEntries = mLoadedUrls.Where(h => h.Key == url);
+                        if (cachedEntries.Count()>0)
                         {
-                            ad = status2.FirstOrDefault().Value;
+                            ad = cachedEntries.FirstOrDefault().Value;
                         }
                         else
                         {
@@ -156,10 +156,10 @@ namespace WormsZone
                         }
                         else
                         {
-                            var status2 = mLoadedUrls.Where(h => h.Key == url);
-                            if (status2.Count()>0)
+                            var cachedEntries = mLoadedUrls.Where(h => h.Key == url);
+                            if (cachedEntries.Count()>0)
                             {
-                                ad = status2.FirstOrDefault().Value;
+                                ad = cachedEntries.FirstOrDefault().Value;
                             }
                             else
                             {

@@ -24,12 +24,11 @@ namespace WormsZone
         /// </summary>
         public AppsFragment()
         {
-            var apps = new List<App>();
+            apps = new List<App>();
             apps.Add(new App() { Name = "Super Onion Boy", Image = Resource.Drawable.s1, UrlApp = "https://play.google.com/store/apps/details?id=com.alvivik.SuperOnionBoy" });
             apps.Add(new App() { Name = "FireBoy & WaterGirl 1", Image = Resource.Drawable.s4, UrlApp = "https://play.google.com/store/apps/details?id=com.alvivik.fireboywatergirl1" });
             apps.Add(new App() { Name = "Basketball Stars", Image = Resource.Drawable.s5, UrlApp = "https://play.google.com/store/apps/details?id=com.alvivik.basketballstars" });
             apps.Add(new App() { Name = "Tap Tap Shots", Image = Resource.Drawable.s6, UrlApp = "https://play.google.com/store/apps/details?id=com.alvivik.taptapshots" });
-            this.apps = apps;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

@@ -276,8 +276,7 @@ namespace WormsZone
             base.OnCreate(savedInstanceState);
             // Must run before Connectivity is read in OnResume.
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
-            Android.Support.V7.App.ActionBar bar = SupportActionBar;
-            bar.Hide();
+            SupportActionBar.Hide();
             Window.AddFlags(WindowManagerFlags.Fullscreen);
             SetContentView(Resource.Layout.activity_main);
             // Handlers are attached before the web view is set up, so failures during setup are

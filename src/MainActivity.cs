@@ -120,7 +120,7 @@ namespace WormsZone
                     // A null from the base class lets the WebView load the request normally. The
                     // empty resource stands in for anything classed as an advert.
                     return ad ? AdBlocker.createEmptyResource() : base.ShouldInterceptRequest(view, url);
-                }catch(Exception ex)
+                }catch(Exception)
                 {
                     return base.ShouldInterceptRequest(view, url);
                 }
@@ -169,7 +169,7 @@ namespace WormsZone
                         return ad ? AdBlocker.createEmptyResource() : base.ShouldInterceptRequest(view, request);
                     
            
-                }catch(Exception ex)
+                }catch(Exception)
                 {
                     return base.ShouldInterceptRequest(view, request);
                 }
